@@ -1,0 +1,95 @@
+using System;
+using BotInterface;
+using EngineRoom.Devices;
+
+namespace EngineRoom.Devices
+{
+    public class ROVPeripheral : AbstractPeripheral
+    {
+        /// <summary>
+        /// Native handle used by every call below. Nothing here frees it.
+        /// </summary>
+        private unsafe Device* m_peripheral;
+
+
+        public unsafe ROVPeripheral( Device* peripheral)
+        {
+            m_peripheral = peripheral;
+            // Buffer sizes come from the device once, at construction. Update relies on the output
+            // length staying fixed after that.
+            m_inputData = new byte[(int)NativeMethods.GetInputSize(m_peripheral)];
+            m_outputData = new byte[(int)NativeMethods.GetOutputSize(m_peripheral)];
+
+            // Seeds the cache with the device's current outputs, so the first Update raises events
+            // only for bytes that really change.
+            for (int i = 0; i < m_outputData.Length; i++)           
+                m_outputData[i] = NativeMethods.GetOutputByte(m_peripheral, i);
+        }
+
+        public unsafe override String DeviceID
+        {
+            get
+            {
+                String ret = string.Format("Device - {0}", NativeMethods.GetDeviceId(m_peripheral));
+                return ret;
+            }
+        }
+
+        public unsafe override String DeviceType
+        {
+            get
+            {
+                switch ( (char)NativeMethods.GetPeripheralType( m_peripheral ) )
+                {
+                    case 'T':
+                        return "Motor Controller";
+                }
+                return "Unknown";
+            }
+        }
+
+        public unsafe override void WriteData( int offset, byte[] data )
+        {
+            // The base class runs before the native write, so its bookkeeping is done even if the
+            // native call fails.
+            base.WriteData( offset, data );
+
+            // The native side takes a signed-byte buffer, so the bytes are copied into unmanaged
+            // memory. This buffer is freed after WriteBytes returns.
+            sbyte* buffer = (sbyte *)NativeMethods.malloc((uint)data.Length);
+            int i = 0;
+            foreach ( byte id in data )
+            {
+                buffer[i] = (sbyte)id;
+                i++;
+            }
+
+            NativeMethods.WriteBytes(m_peripheral, buffer, offset, data.Length );
+
+            NativeMethods.free(buffer);
+        }
+
+        public unsafe override void Update()
+        {
+            NativeMethods.UpdatePeripheral( m_peripheral );
+
+            // One DataChanged event fires per changed byte. OutputData is raised only once per
+            // Update, however many bytes differed.
+            bool changed = false;
+            for (int i = 0; i < m_outputData.Length; i++)
+            {
+                Byte temp = NativeMethods.GetOutputByte( m_peripheral, i);
+                 
+                if ( m_outputData[i] != (Byte)temp )
+                {
+                    m_outputData[i] = temp;
+                    changed = true;
+                    RaiseDataChanged( DataChangedEventArgs.DataTypeEnum.OUTPUT , i);
+                }            
+            }
+            if ( changed )
+                RaisePropertyChanged( "OutputData" );
+        }
+    }
+        
+}
