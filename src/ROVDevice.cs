@@ -63,6 +63,24 @@ namespace EngineRoom.Devices
         }
 
 
+        virtual unsafe public void Connect()
+        {
+            unsafe
+            {
+                // Create the underlying reference, which reports each packet on the link
+                m_rovInterface = NativeMethods.CreateInterface( ReportPacket );
+                m_peripherals = new List<IPeripheral>();
+                int count = NativeMethods.GetDeviceCount( m_rovInterface );
+                for (int i = 0; i < count; i++)
+                {
+                    ROVPeripheral peripheral = new ROVPeripheral( NativeMethods.GetDevice( m_rovInterface, i ) );
+                    m_peripherals.Add( peripheral );
+                    if (peripheral.DeviceType == "Motor Controller")
+                        m_motorController = peripheral;
+                }
+            }
+        }
+
         virtual unsafe public void Disconnect()
         {
             unsafe
