@@ -36,7 +36,7 @@ namespace BotInterface
             // The handle keeps the handler alive until DeleteInterface.
             rov->Handler = GCHandle.ToIntPtr(GCHandle.Alloc(handler));
             rov->DeviceCount = 2;
-            rov->Devices = (Device*)NativeMemory.AllocZeroed(2, (nuint)sizeof(Device));
+            rov->Devices = (Device*)NativeMemory.AllocZeroed((nuint)rov->DeviceCount, (nuint)sizeof(Device));
             InitDevice(rov->Devices, rov, 1, 'T', 6);
             InitDevice(rov->Devices + 1, rov, 2, 'D', 2);
             return rov;
