@@ -48,8 +48,7 @@ namespace EngineRoom.Devices
         {
             get
             {
-                String ret = "DoFROV";
-                return ret;
+                return "DoFROV";
             }
         }
 
@@ -57,8 +56,7 @@ namespace EngineRoom.Devices
         {
             get
             {
-                String ret = "Summary! Yar!";
-                return ret;
+                return "Summary! Yar!";
             }
         }
 
@@ -86,11 +84,10 @@ namespace EngineRoom.Devices
             unsafe
             {
                 // Destroy the underlying reference
-                ROVInterface* temp = m_rovInterface;        
                 // Disconnect can be called repeatedly. With a null interface it only clears the
                 // fields.
-                if (temp != null)
-                    NativeMethods.DeleteInterface( temp , (uint)1);
+                if (m_rovInterface != null)
+                    NativeMethods.DeleteInterface( m_rovInterface , (uint)1);
                 m_rovInterface = null;
 
                 // Clearing this stops later speed changes from being written to a detached
@@ -233,8 +230,7 @@ namespace EngineRoom.Devices
             
             // The cast truncates toward zero. Callers then reinterpret the sbyte as a byte, so
             // negative speeds go out in two's complement.
-            sbyte s = (sbyte)(speed * 127.0);
-            return s;
+            return (sbyte)(speed * 127.0);
                  
         }
 

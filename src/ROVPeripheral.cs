@@ -30,8 +30,7 @@ namespace EngineRoom.Devices
         {
             get
             {
-                String ret = string.Format("Device - {0}", NativeMethods.GetDeviceId(m_peripheral));
-                return ret;
+                return string.Format("Device - {0}", NativeMethods.GetDeviceId(m_peripheral));
             }
         }
 
