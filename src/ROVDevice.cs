@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using EngineRoom.Devices;
 using System.Collections.ObjectModel;
 using BotInterface;
-using System.Runtime.InteropServices;
 
 namespace EngineRoom.Devices
 {
@@ -87,7 +85,7 @@ namespace EngineRoom.Devices
                 // Disconnect can be called repeatedly. With a null interface it only clears the
                 // fields.
                 if (m_rovInterface != null)
-                    NativeMethods.DeleteInterface( m_rovInterface , (uint)1);
+                    NativeMethods.DeleteInterface( m_rovInterface , 1);
                 m_rovInterface = null;
 
                 // Clearing this stops later speed changes from being written to a detached
@@ -109,7 +107,7 @@ namespace EngineRoom.Devices
         /// The log keeps only the newest 100 packets. Once the 101st is added, the oldest is
         /// removed.
         /// </summary>
-        public void ReportPacket( [MarshalAs(UnmanagedType.U1)] bool output , String data )
+        public void ReportPacket( bool output , String data )
         {
             PacketRecord record = new PacketRecord();
             record.Data = data;
@@ -219,14 +217,14 @@ namespace EngineRoom.Devices
         /// and speed 0.5: 0.5*0.5=0.25, plus 0.5 gives 0.75, times 127 gives 95. Speed 1 gives 127
         /// and speed -1 gives -127.
         /// </summary>
-        unsafe private sbyte TranslateSpeed(float speed)
+        private sbyte TranslateSpeed(float speed)
         {
             // speed is 1 .. -1 need a small scale factor and a config offset
             speed = (float)((1.0 - MinSpeed) * speed);
             if (speed > 0)
-                speed = (float)(speed + MinSpeed);
+                speed = speed + MinSpeed;
             else if (speed < 0)
-                speed = (float)(speed - MinSpeed);
+                speed = speed - MinSpeed;
             
             // The cast truncates toward zero. Callers then reinterpret the sbyte as a byte, so
             // negative speeds go out in two's complement.
@@ -238,7 +236,7 @@ namespace EngineRoom.Devices
         /// Both branches end up in Disconnect, so native cleanup happens whether disposal is
         /// explicit or not.
         /// </summary>
-        virtual protected void Dispose( [MarshalAs(UnmanagedType.U1)] bool disposing )
+        virtual protected void Dispose( bool disposing )
         {
             if (disposing)
             {

@@ -1,6 +1,5 @@
 using System;
 using BotInterface;
-using EngineRoom.Devices;
 
 namespace EngineRoom.Devices
 {
@@ -79,7 +78,7 @@ namespace EngineRoom.Devices
             {
                 Byte temp = NativeMethods.GetOutputByte( m_peripheral, i);
                  
-                if ( m_outputData[i] != (Byte)temp )
+                if ( m_outputData[i] != temp )
                 {
                     m_outputData[i] = temp;
                     changed = true;
