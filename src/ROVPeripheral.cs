@@ -56,9 +56,9 @@ namespace EngineRoom.Devices
             // memory. This buffer is freed after WriteBytes returns.
             sbyte* buffer = (sbyte *)NativeMethods.malloc((uint)data.Length);
             int i = 0;
-            foreach ( byte id in data )
+            foreach ( byte value in data )
             {
-                buffer[i] = (sbyte)id;
+                buffer[i] = (sbyte)value;
                 i++;
             }
 
@@ -76,11 +76,11 @@ namespace EngineRoom.Devices
             bool changed = false;
             for (int i = 0; i < m_outputData.Length; i++)
             {
-                Byte temp = NativeMethods.GetOutputByte( m_peripheral, i);
+                Byte outputByte = NativeMethods.GetOutputByte( m_peripheral, i);
                  
-                if ( m_outputData[i] != temp )
+                if ( m_outputData[i] != outputByte )
                 {
-                    m_outputData[i] = temp;
+                    m_outputData[i] = outputByte;
                     changed = true;
                     RaiseDataChanged( DataChangedEventArgs.DataTypeEnum.OUTPUT , i);
                 }            
