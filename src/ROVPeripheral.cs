@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using BotInterface;
 
 namespace EngineRoom.Devices
@@ -54,7 +55,7 @@ namespace EngineRoom.Devices
 
             // The native side takes a signed-byte buffer, so the bytes are copied into unmanaged
             // memory. This buffer is freed after WriteBytes returns.
-            sbyte* buffer = (sbyte *)NativeMethods.malloc((uint)data.Length);
+            sbyte* buffer = (sbyte *)NativeMemory.Alloc((nuint)data.Length);
             int i = 0;
             foreach ( byte value in data )
             {
@@ -64,7 +65,7 @@ namespace EngineRoom.Devices
 
             NativeMethods.WriteBytes(m_peripheral, buffer, offset, data.Length );
 
-            NativeMethods.free(buffer);
+            NativeMemory.Free(buffer);
         }
 
         public unsafe override void Update()

@@ -111,15 +111,5 @@ namespace BotInterface
             PacketHandler handler = (PacketHandler)GCHandle.FromIntPtr(device->Owner->Handler).Target;
             handler(output, String.Format("{0:X2} {1}", device->Id, Convert.ToHexString(new ReadOnlySpan<byte>(registers, device->Size))));
         }
-
-        public static void* malloc( uint size )
-        {
-            return NativeMemory.Alloc(size);
-        }
-
-        public static void free( void* block )
-        {
-            NativeMemory.Free(block);
-        }
     }
 }
